@@ -85,9 +85,15 @@ namespace GotLyrics
             MemoryStream ms = new MemoryStream(Encoding.Unicode.GetBytes(src));
             MemoryStream ms2 = new MemoryStream(8092);
             using (StreamReader reader = new StreamReader(ms, Encoding.Unicode))
-            using (StreamWriter writer = new StreamWriter(ms2, Encoding.Unicode))
+            using (StreamWriter writer = new StreamWriter(ms2, new UnicodeEncoding(false, false)))
             {
-                
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    line = line.Trim(' ', '\t');
+                    if (line.Length > 0)
+                        writer.WriteLine(line);
+                }
             }
             return Encoding.Unicode.GetString(ms2.ToArray());
         }
