@@ -21,18 +21,19 @@ FOLDER = os.path.join(os.path.dirname(os.path.abspath(__file__)), "lyrics")
 
 
 def songs():
-    """(artist, title, name) of each song in the folder; name is the file name less .txt."""
+    """(artist, title, id) of each song in the folder. The id is the file name less .txt in hex, so
+    that it can go into a URL as it is."""
     for f in sorted(os.listdir(FOLDER)):
         if f.endswith(".txt") and " - " in f:
             artist, title = f[:-4].split(" - ", 1)
-            yield artist, title, f[:-4]
+            yield artist, title, f[:-4].encode().hex()
 
 
 def find(artist, title):
-    """The song's id, or None: the id is its name in hex, so that it can go into a URL as it is."""
-    for a, t, name in songs():
+    """The song's id, or None."""
+    for a, t, song_id in songs():
         if a.lower() == (artist or "").lower() and t.lower() == (title or "").lower():
-            return name.encode().hex()
+            return song_id
     return None
 
 
@@ -80,11 +81,11 @@ def lyricsplugin(path, q, body):
 
 def wowlyrics(path, q, body):
     if path == "/search2.php":
-        artists = sorted({a for a, t, name in songs() if q("search").lower() in a.lower()})
+        artists = sorted({a for a, t, song_id in songs() if q("search").lower() in a.lower()})
         links = ['<a href="artist.php?name=%s"><b>%s</b></a>' % (quote(a), a) for a in artists]
     elif path == "/artist.php":
-        links = ['<a href="lyrics.php?id=%s"><b>%s</b></a>' % (name.encode().hex(), t)
-                 for a, t, name in songs() if a.lower() == q("name").lower()]
+        links = ['<a href="lyrics.php?id=%s"><b>%s</b></a>' % (song_id, t)
+                 for a, t, song_id in songs() if a.lower() == q("name").lower()]
     elif path == "/lyrics.php":
         lyrics = text(q("id"))
         if lyrics is None:
