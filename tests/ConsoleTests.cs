@@ -113,7 +113,12 @@ namespace GotLyrics.Tests
             Helpers.Mp3(dir, "song.mp3", "The Drips", "Paper Boats");
             Helpers.Mp3(dir, "missing.mp3", "The Drips", "Unwritten Song");
 
-            string output = Run(dir, ".", "/test", "/Save");
+            // A DLL beside the program that is no .NET assembly is passed over.
+            string native = Path.Combine(Path.GetDirectoryName(Helpers.Exe), "native.dll");
+            File.WriteAllBytes(native, new byte[64]);
+            string output;
+            try { output = Run(dir, ".", "/test", "/Save"); }
+            finally { File.Delete(native); }
 
             foreach (string grabber in Grabbers)
             {

@@ -12,7 +12,7 @@ namespace GotLyrics.Tests
         // The test assembly lies in tests/bin/CONFIGURATION/net48.
         static readonly string Output = AppDomain.CurrentDomain.BaseDirectory;
         public static readonly string Root = Path.GetFullPath(Path.Combine(Output, "..", "..", "..", ".."));
-        static readonly string Exe = Path.Combine(Root, "002_GotLyricsConsole", "bin",
+        public static readonly string Exe = Path.Combine(Root, "002_GotLyricsConsole", "bin",
             new DirectoryInfo(Output).Parent.Name, "net48", "GotLyricsConsole.exe");
 
         public const string Song = "Paper boats on a puddle,\nsailing nowhere at all\n\nthe rain keeps them moving";
@@ -89,7 +89,8 @@ namespace GotLyrics.Tests
     }
 
     /// <summary>
-    /// The lyric sites' stand-in from stubs/lyricsites, on a free port, with one song in its folder.
+    /// The lyric sites' stand-in from stubs/lyricsites, on a free port, with two songs of one artist
+    /// in its folder, the tests' song listed second.
     /// </summary>
     public class LyricSites : IDisposable
     {
@@ -100,6 +101,7 @@ namespace GotLyrics.Tests
         {
             string folder = Helpers.NewFolder();
             File.WriteAllText(Path.Combine(folder, "The Drips - Paper Boats.txt"), Helpers.Song);
+            File.WriteAllText(Path.Combine(folder, "The Drips - A Dry Summer.txt"), "No rain at all");
 
             int port = Helpers.FreePort();
             _process = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" {1} \"{2}\"",

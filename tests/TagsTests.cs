@@ -18,9 +18,9 @@ namespace GotLyrics.Tests
             Assert.Null(context.Tags.UnsynchedLyrics);
 
             context.Tags.UnsynchedLyrics = "first words";
-            context.Tags.UnsynchedLyrics = "second words";
+            context.Tags.UnsynchedLyrics = "second words, вторые слова";
             context.Write();
-            Assert.Equal("second words", Helpers.LyricsOf(path));
+            Assert.Equal("second words, вторые слова", Helpers.LyricsOf(path));
 
             context = new LyricGrabberContext(path);
             context.Tags.UnsynchedLyrics = "";

@@ -31,15 +31,28 @@ namespace GotLyrics
             string[] files = Directory.GetFiles(Path.GetDirectoryName(asm.Location), "*.dll");
             foreach (string f in files)
             {
-                // Every DLL in the folder is loaded, including this one. A load or type failure
-                // throws and aborts the whole search.
-                Assembly a = Assembly.LoadFile(f);
-                Type[] types = a.GetTypes();
+                // Every DLL in the folder is loaded, including this one. One that is no .NET
+                // assembly is passed over, and of a library whose types cannot all be loaded the
+                // loaded ones are searched.
+                Type[] types;
+                try
+                {
+                    Assembly a = Assembly.LoadFile(f);
+                    types = a.GetTypes();
+                }
+                catch (BadImageFormatException)
+                {
+                    continue;
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    types = ex.Types;
+                }
                 foreach (Type t in types)
                 {
                     // Interfaces count as abstract, so they are excluded. Each type found needs a
                     // public parameterless constructor.
-                    if (!t.IsAbstract && typeof(ILyricGrabber).IsAssignableFrom(t))
+                    if (t != null && !t.IsAbstract && typeof(ILyricGrabber).IsAssignableFrom(t))
                     {
                         list.Add(Activator.CreateInstance(t));
                     }

@@ -71,9 +71,8 @@ namespace GotLyrics
                 // Null or empty clears the lyrics rather than writing an empty frame.
                 if (!string.IsNullOrEmpty(value))
                 {
-                    // ISO-8859-1 holds only Latin-1 characters, so other characters cannot be
-                    // stored as they are.
-                    ID3v23UnsynchedLyricsFrame frame = new ID3v23UnsynchedLyricsFrame(TextEncodingTypes.ISO_8859_1);
+                    // Unicode, since ISO-8859-1 holds only Latin-1 characters.
+                    ID3v23UnsynchedLyricsFrame frame = new ID3v23UnsynchedLyricsFrame(TextEncodingTypes.Unicode);
                     frame.UnsynchedLyrics = value;
                     _id3.ID3v2Tag.Frames.Add(frame);
                 }

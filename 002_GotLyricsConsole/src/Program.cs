@@ -218,13 +218,12 @@ namespace GotLyrics_Console
         {
             foreach (string arg in args)
             {
-                // An empty argument throws IndexOutOfRangeException here, and a bare "/" throws on
-                // the next index.
-                if (arg[0] == '/')
+                // An empty argument counts as a path, and a bare "/" as an unknown argument.
+                if (arg.Length > 0 && arg[0] == '/')
                 {
                     // Only the second character is read, so "/s", "/skip" and "/sx" all mean skip;
                     // case matters, which is how /Save and /skip are told apart.
-                    switch (arg[1])
+                    switch (arg.Length > 1 ? arg[1] : ' ')
                     {
                         case 'h': // help
                             DisplayUsage();
@@ -261,10 +260,10 @@ namespace GotLyrics_Console
                 }
                 else
                 {
-                    // Quotes, spaces and slashes are trimmed from both ends, so a trailing
-                    // separator on a folder path is dropped; with several paths given, the last
-                    // one wins.
-                    _ultraGrabber.Filename = arg.Trim(new char[] {'\"', ' ', '\\', '/'});
+                    // Quotes and spaces are trimmed from both ends; separators stay, so share
+                    // paths and drive roots keep their meaning. With several paths given, the
+                    // last one wins.
+                    _ultraGrabber.Filename = arg.Trim(new char[] {'\"', ' '});
                 }
             }
 

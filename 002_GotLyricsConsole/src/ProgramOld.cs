@@ -112,9 +112,8 @@ namespace GotLyrics_Console
                     {
                         Console.WriteLine("The following web exception has occured:\n" + webEx.ToString());
                         Console.WriteLine("\nDisabling current grabber.");
-                        // No continue follows, so the check below still runs with whatever lyrics
-                        // holds from an earlier grabber.
                         grabber.Enabled = false;
+                        continue;
                     }
                     catch (Exception ex)
                     {
@@ -187,7 +186,7 @@ namespace GotLyrics_Console
                     context.Write();
                 }
             }
-            else
+            else if (lyricsFilename == null)
             {
                 Console.WriteLine("No lyrics found!");
             }
@@ -197,9 +196,9 @@ namespace GotLyrics_Console
         {
             foreach (string arg in args)
             {
-                if (arg[0] == '/')
+                if (arg.Length > 0 && arg[0] == '/')
                 {
-                    switch (arg[1])
+                    switch (arg.Length > 1 ? arg[1] : ' ')
                     {
                         case 'h': // help
                             DisplayUsage();
@@ -236,7 +235,7 @@ namespace GotLyrics_Console
                 }
                 else
                 {
-                    _filename = arg.Trim(new char[] {'\"', ' ', '\\', '/'});
+                    _filename = arg.Trim(new char[] {'\"', ' '});
                 }
             }
 

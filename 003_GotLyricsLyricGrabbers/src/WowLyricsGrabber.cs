@@ -38,7 +38,7 @@ namespace GotLyrics.LyricGrabbers
         {
             // The artist is escaped so regex characters in it match literally, and a null tag
             // becomes empty. Case is ignored.
-            string pattern = string.Format("<a\\ href=\"(?<href>.+)\"><b>{0}</b></a>", Regex.Escape(context.Tags.Artist ?? string.Empty));
+            string pattern = string.Format("<a\\ href=\"(?<href>[^\"]+)\"><b>{0}</b></a>", Regex.Escape(context.Tags.Artist ?? string.Empty));
             Match match = Regex.Match(response, pattern, RegexOptions.IgnoreCase);
             // When no artist link matches, the title link is looked for in the search page itself.
             if (match.Success)
@@ -49,7 +49,7 @@ namespace GotLyrics.LyricGrabbers
 
             if (!string.IsNullOrEmpty(response))
             {
-                pattern = string.Format("<a\\ href=\"(?<href>.+)\"><b>{0}</b></a>", Regex.Escape(context.Tags.Title ?? string.Empty));
+                pattern = string.Format("<a\\ href=\"(?<href>[^\"]+)\"><b>{0}</b></a>", Regex.Escape(context.Tags.Title ?? string.Empty));
                 match = Regex.Match(response, pattern, RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
@@ -58,9 +58,9 @@ namespace GotLyrics.LyricGrabbers
                     if (!string.IsNullOrEmpty(response))
                     {
                         // The lazy match takes only the text between the first startprint and
-                        // stopprint markers.
+                        // stopprint markers, across line breaks.
                         pattern = "<!--\\ startprint\\ -->(?<lyrics>.+?)<!--\\ stopprint\\ -->";
-                        match = Regex.Match(response, pattern, RegexOptions.IgnoreCase);
+                        match = Regex.Match(response, pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                         if (match.Success)
                         {
                             string lyrics = match.Groups["lyrics"].Value;

@@ -13,7 +13,7 @@ namespace HundredMilesSoftware.UltraID3Lib
     /// <summary>
     /// The values are the text encoding bytes of ID3v2, as TagLib's StringType holds them.
     /// </summary>
-    public enum TextEncodingTypes { ISO_8859_1 = 0 }
+    public enum TextEncodingTypes { ISO_8859_1 = 0, Unicode = 1 }
 
     public class UltraID3
     {

@@ -90,10 +90,10 @@ def wowlyrics(path, q, body):
         lyrics = text(q("id"))
         if lyrics is None:
             return None
-        links = ["<!-- startprint -->%s<!-- stopprint -->" % "<br>".join(lyrics.split("\n"))]
+        links = ["<!-- startprint -->\n%s\n<!-- stopprint -->" % "<br>".join(lyrics.split("\n"))]
     else:
         return None
-    return "<html><body>\n%s\n</body></html>" % "\n".join(links)
+    return "<html><body>\n%s\n</body></html>" % " ".join(links)
 
 
 def lyricwiki(path, q, body):
