@@ -7,4 +7,4 @@ python3 "$here/stubs/lyricsites/lyricsites.py" "$port" &
 sites=$!
 trap 'kill $sites' EXIT
 for i in $(seq 50); do (: < "/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.1; done
-http_proxy="http://127.0.0.1:$port" mono "$here/002_GotLyricsConsole/bin/Debug/net48/GotLyricsConsole.exe" "$@"
+http_proxy="http://127.0.0.1:$port" mono "$here/GotLyricsConsole/bin/Debug/net48/GotLyricsConsole.exe" "$@"

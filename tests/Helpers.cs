@@ -12,7 +12,7 @@ namespace GotLyrics.Tests
         // The test assembly lies in tests/bin/CONFIGURATION/net48.
         static readonly string Output = AppDomain.CurrentDomain.BaseDirectory;
         public static readonly string Root = Path.GetFullPath(Path.Combine(Output, "..", "..", "..", ".."));
-        public static readonly string Exe = Path.Combine(Root, "002_GotLyricsConsole", "bin",
+        public static readonly string Exe = Path.Combine(Root, "GotLyricsConsole", "bin",
             new DirectoryInfo(Output).Parent.Name, "net48", "GotLyricsConsole.exe");
 
         public const string Song = "Paper boats on a puddle,\nsailing nowhere at all\n\nthe rain keeps them moving";
